@@ -1,0 +1,6 @@
+internal static class EnumerationHelpers
+{
+    private static class EnumeratorHost
+    {
+    }
+}

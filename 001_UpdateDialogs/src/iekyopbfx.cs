@@ -1,0 +1,1 @@
+public delegate void ValidationHandler(object sender, bh e);

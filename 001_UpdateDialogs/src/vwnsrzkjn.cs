@@ -1,0 +1,1 @@
+public delegate void CompletedHandler(object sender, cd e);

@@ -1,0 +1,9 @@
+/// <summary>
+/// Static, so it cannot be instantiated and has no instance state.
+/// </summary>
+internal static class AssemblyLoader
+{
+	private static class AssemblyIndex
+	{
+	}
+}

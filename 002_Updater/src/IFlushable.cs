@@ -1,0 +1,7 @@
+/// <summary>
+/// Internal, so only types in this assembly can implement it.
+/// </summary>
+internal interface IFlushable
+{
+	void Flush();
+}
