@@ -117,7 +117,7 @@ public abstract partial class UpdateStep
     /// <returns></returns>
     public virtual bool Run()
     {
-        // Run blocks as well, because RunTypeNameGated waits on _waiting after Execute.
+        // Run waits as well, until Execute has set _waiting when its work is done.
         return RunTypeNameGated();
     }
 
@@ -346,6 +346,7 @@ public abstract partial class UpdateStep
             // Always reports success. The returned value does not reflect the outcome of
             // ApplyOemType.
             GetModel().ApplyOemType(GetOemType());
+            _waiting.Set();
             return true;
         }
 

@@ -53,6 +53,12 @@ namespace Updater
         public const string VS2015CheckMessage          = "VS2015CheckMessage";
         public const string VS2015CheckFailedVisibility = "VS2015CheckFailedVisibility";
 
+        public const string ErrorIncorrectVersionType   = "A command's version cannot be compared with a {0}";
+
+        public const string MethodSaveFiles             = "SaveFiles";
+        public const string MethodDeleteFiles           = "DeleteFiles";
+        public const string MethodRestoreFiles          = "RestoreFiles";
+
         public const string DefaultConfigFile =
             @"C:\Program Files\Pro-Stitcher\data\Pro-Stitcher.config.xml";
     }
