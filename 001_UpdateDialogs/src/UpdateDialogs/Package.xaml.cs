@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using Quilting.Common.Logging;
+using ParameterizedLog = Quilting.Common.Logging.ParameterizedLog;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -53,7 +54,7 @@ namespace UpdateDialogs
                     this._logger = new Logger(
                         // Not Log Startup
                         false,
-                        AppConfig.i.ex ?
+                        AppConfig.z.USE_DEMO_NETWORK ?
                         ResourceStrings.lp(-1233659819) :
                         ResourceStrings.lp(-1233659844),
                         // 5 Days
@@ -96,15 +97,15 @@ namespace UpdateDialogs
             // The controller is the instance declared in the window's XAML resources, so it exists
             // only after InitializeComponent.
             this._updaterController = (UpdaterController)this.Resources["updaterController"];
-            this._updaterController.ChangeInputRequestedEvent += new ChangeInputHandler(this.updaterController_ChangeInputRequestedEvent);
+            this._updaterController.ChangeInputRequestedEvent += new SelectionChangedHandler(this.updaterController_ChangeInputRequestedEvent);
             this._model = this._updaterController.Model;
             this._model.PropertyChanged += new PropertyChangedEventHandler(this.model_PropertyChanged);
 
-            // When AppConfig.i.ex is set, a rollback to AppConfig.i.ey starts from the constructor
+            // When AppConfig.z.USE_DEMO_NETWORK is set, a rollback to AppConfig.z.ROLLBACK_VERSION starts from the constructor
             // and window_Loaded skips the version search, so the two paths never both run.
-            if (AppConfig.i.ex)
+            if (AppConfig.z.USE_DEMO_NETWORK)
             {
-                this._updaterController.Rollback(AppConfig.i.ey);
+                this._updaterController.Rollback(AppConfig.z.ROLLBACK_VERSION);
             }
         }
 
@@ -115,7 +116,7 @@ namespace UpdateDialogs
             // start up by finding any new updates.
             // this is the super very happy normal path
             this._updaterController.IsApplicationStarted = true;
-            if (!AppConfig.i.ex)
+            if (!AppConfig.z.USE_DEMO_NETWORK)
             {
                 Logger.LogParameters(LogLevels.Trace, ParameterizedLog.ParameterFactory.Two, ref _logLoaded, ResourceStrings.lp(-1233659775), new Func<object[]>(this.getVersionParameters));
                 this.WindowState = WindowState.Normal;
@@ -128,9 +129,9 @@ namespace UpdateDialogs
         {
         }
 
-        private void updaterController_ChangeInputRequestedEvent(object target, InputRequestArgs e)
+        private void updaterController_ChangeInputRequestedEvent(object target, ChangeInputRequestedEventArgs e)
         {
-            this.changeInput(e.jl);
+            this.changeInput(e.Control);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using Quilting.Common.Enumerations;
 using Quilting.Common.Logging;
+using ParameterizedLog = Quilting.Common.Logging.ParameterizedLog;
 using Quilting.Common.QRegistry;
 using System;
 using System.ComponentModel;
@@ -101,7 +102,7 @@ namespace Updater
                 UpdateFilesMessage = string.Empty;
                 PostInstallMessage = string.Empty;
                 DoneMessage = string.Empty;
-                MachineType = _model.GetMachineType();
+                MachineType = _model.DetermineMachineType();
                 this._worker = new UpdateWorker { Model = this.Model };
                 _worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler( worker_RunWorkerCompleted );
                 _worker.RunWorkerAsync( );
@@ -1427,7 +1428,7 @@ namespace Updater
                 if ( OemType != value )
                 {
                     CustomCommand.OemType = value;
-                    new RegistryOperation.SetOemOperation(_model, value).Run();
+                    new UpdateStep.OemStep(_model, value).Run();
                     doPropertyChanged( "OemType" );
                     doPropertyChanged("OemDesc");
                 }
@@ -1503,7 +1504,7 @@ namespace Updater
             controller.UpdateFilesMessage = string.Empty;
             controller.PostInstallMessage = string.Empty;
             controller.DoneMessage = string.Empty;
-            controller.MachineType = controller._model.GetMachineType();
+            controller.MachineType = controller._model.DetermineMachineType();
             controller._worker = new UpdateWorker();
             controller._worker.RunWorkerCompleted += controller.worker_RunWorkerCompleted;
             controller._worker.RunWorkerAsync();
@@ -1576,7 +1577,7 @@ namespace Updater
                 Assembly assm = Assembly.GetExecutingAssembly();
                 assm.GetTypes();
                 // Look for command class implementations in the executing assembly
-                foreach (Type t in assm.GetTypes().Where(t => t.ToString().StartsWith("Updater.Custom.Commands.")))
+                foreach (Type t in assm.GetTypes().Where(t => t.IsSubclassOf(typeof(CustomCommand))))
                 {
                     try
                     {
@@ -1924,7 +1925,7 @@ namespace Updater
         {
             if ( _model.DoSetOemInRegistry )
             {
-                new RegistryOperation.SetOemOperation( _model, this.OemType ).Run();
+                new UpdateStep.OemStep( _model, this.OemType ).Run();
             }
 
             // Update Registry
@@ -1952,13 +1953,13 @@ namespace Updater
             Logger.LogParameters(LogLevels.Verbose, ParameterizedLog.ParameterFactory.Two, ref logMethod_SetMachineType, "SetMachineType", () => new object[] { "MachineType: ", MachineType });
             Logger.Flush();
 
-            new RegistryOperation.SetMachineTypeOperation( _model, this.MachineType ).Run();
+            new UpdateStep.MachineTypeStep( _model, this.MachineType ).Run();
 
             if (!MachineNameUtilities.IsMasterCandidate(false))
             {
                 // Let's not overwrite the master machine.
                 Logger.Log(LogLevels.Verbose, ref logMethod_SetMachineType, "SetMachineType", FixedLog.FixedLogID.Verb326, null);
-                new RegistryOperation.SetMasterCandidateOperation(_model, true).Run();
+                new UpdateStep.FlagStep(_model, true).Run();
             }
         }
 
@@ -2128,7 +2129,7 @@ namespace Updater
 
         private void AddApplicationToRegistry()
         {
-            var ver = _versionInfo.Pkg;
+            var ver = _model.Version;
             ARPData.Create(
             CommonConstants.ApplicationName,
             Path.Combine(CommonConstants.ProgramFiles, CommonConstants.ApplicationName),

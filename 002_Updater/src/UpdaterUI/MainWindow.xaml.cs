@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Security.Principal;
 
+using Quilting.Common.Logging;
 using Updater;
 using Updater.Model;
 
@@ -135,7 +136,7 @@ namespace UpdaterUI
         private void UpdaterModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
         }
-        private void updaterController_ChangeInputRequestedEvent(object sender, InputRequestEventArgs e)
+        private void updaterController_ChangeInputRequestedEvent(object sender, ChangeInputRequestedEventArgs e)
         {
         	SetMainControl(e.Control);
         }

@@ -9,6 +9,7 @@ using System.Reflection;
 using Quilting.Common;
 using Quilting.Common.Enumerations;
 using Quilting.Common.Logging;
+using ParameterizedLog = Quilting.Common.Logging.ParameterizedLog;
 using Quilting.Common.QRegistry;
 
 using Updater.Model;
@@ -138,7 +139,7 @@ namespace Updater.Custom
             if (obj is CustomCommand) {
                 v2 = ((CustomCommand) obj).Version;
             } else if (obj is PackageEntry) {
-                v2 = ((PackageEntry) obj).GetVersion();
+                v2 = ((PackageEntry) obj).TinyPackage;
             } else if (obj is PackageVersion) {
                 v2 = (PackageVersion) obj;
             } else {
@@ -152,7 +153,7 @@ namespace Updater.Custom
 
         // Derived classes can use this to get the command to tell us that it
         //  wants some input
-        public virtual Queue<PanelItem> Input()
+        public virtual Queue<InputItem> Input()
         {
             return null;
         }
@@ -531,7 +532,7 @@ namespace Updater.Custom
 
             public override
                 System.Collections.Generic.Queue
-                    <PanelItem>
+                    <InputItem>
                 Input()
             {
                 return null;
