@@ -15,51 +15,51 @@ public class WorkerTests
     private readonly UpdaterModel _model = UpdaterModel.ConstructTestModel();
 
     [Fact]
-    public void InstallFilesCopiesThePackageAndTheVersionCheckFindsIt()
+    public void AWizardRunRollsBackTheNewerInstallationRunsTheCommandsInstallsAndCopiesTheUpdater()
     {
-        string package = NewFolder(), install = NewFolder();
-        WriteFile(package, "a.txt", "a");
-        WriteFile(package, Path.Combine("sub", "b.txt"), "b");
+        string package = NewFolder(), install = NewFolder(), updater = NewFolder();
+        WriteFile(package, Path.Combine("bin", "kept.dll"), "12.8.12");
+        string added = WriteFile(install, Path.Combine("bin", "added.dll"), "19.0.0");
+        WriteFile(install, Path.Combine("bin", "kept.dll"), "19.0.0");
         SetRegistry("InstallerPath", package);
         SetRegistry("StandardInstallationFolder", install);
-        SetRegistry("InstalledVersion", null);
-        Assert.Null(RunTask(_model, new VersionCheckTask()).Pkg);
-
-        RunTask(_model, new WorkerTask(WorkerTask.TaskKind.INSTALLFILES));
-
-        Assert.Equal("b", File.ReadAllText(Path.Combine(install, "sub", "b.txt")));
-        PackageEntry found = RunTask(_model, new VersionCheckTask()).Pkg;
-        Assert.Equal(_model.Version, found.TinyPackage);
-        Assert.Equal(install, found.Directory);
-    }
-
-    [Fact]
-    public void RollbackRemovesWhatTheNewerVersionAdded()
-    {
-        string package = NewFolder(), install = NewFolder();
-        WriteFile(package, Path.Combine("bin", "kept.dll"), "old");
-        string kept = WriteFile(install, Path.Combine("bin", "kept.dll"), "new");
-        string added = WriteFile(install, Path.Combine("bin", "added.dll"), "new");
-        SetRegistry("InstallerPath", package);
-
-        RunTask(_model, new RollbackTask(_model.Version, install));
-
-        Assert.True(File.Exists(kept));
-        Assert.False(File.Exists(added));
-    }
-
-    [Fact]
-    public void CustomCommandPhasesRunOnlyOnTheCommandsThatNeedThem()
-    {
+        SetRegistry("UpdaterStandardExeFolder", updater);
+        RegistryUtilities.InstalledPackage = new PackageEntry(new PackageVersion(19, 0, 0), install);
         var log = new List<string>();
         var commands = new List<CustomCommand> { new RecordingCommand(_model, log, "all", true), new RecordingCommand(_model, log, "post", false) };
 
-        foreach (var kind in new[] { WorkerTask.TaskKind.BuildRecovery, WorkerTask.TaskKind.SaveFiles, WorkerTask.TaskKind.PreInstall, WorkerTask.TaskKind.DeleteFiles, WorkerTask.TaskKind.PostInstall })
+        PackageEntry installed = RunTask(_model, new VersionCheckTask()).Pkg;
+        Assert.True(installed.TinyPackage > _model.Version);
+        RunTask(_model, new RollbackTask(_model.Version, installed.Directory));
+        Assert.False(File.Exists(added));
+        foreach (var kind in new[] { WorkerTask.TaskKind.BuildRecovery, WorkerTask.TaskKind.SaveFiles, WorkerTask.TaskKind.PreInstall, WorkerTask.TaskKind.DeleteFiles })
         {
             RunTask(_model, new CustomCommandTask(kind, commands));
         }
+        RunTask(_model, new WorkerTask(WorkerTask.TaskKind.INSTALLFILES));
+        RunTask(_model, new CustomCommandTask(WorkerTask.TaskKind.PostInstall, commands));
+        RunTask(_model, new WorkerTask(WorkerTask.TaskKind.CopyUpdater));
 
+        Assert.Equal("12.8.12", File.ReadAllText(Path.Combine(install, "bin", "kept.dll")));
         Assert.Equal(new[] { "all BuildRecovery", "all SaveFiles", "all PreInstall", "all DeleteFiles", "all PostInstall", "post PostInstall" }, log);
+        Assert.True(File.Exists(Path.Combine(updater, "Updater_18.2.12.exe")));
+        installed = RunTask(_model, new VersionCheckTask()).Pkg;
+        Assert.Equal(_model.Version, installed.TinyPackage);
+        Assert.Equal(install, installed.Directory);
+    }
+
+    [Fact]
+    public void AWorkerRunWithoutATaskLeavesNoResult()
+    {
+        Assert.Null(RunOnWorker(new UpdateWorker { Model = _model }, null).Result);
+    }
+
+    [Fact]
+    public void NothingInstalledIsFoundAsNoPackage()
+    {
+        SetRegistry("InstalledVersion", null);
+
+        Assert.Null(RunTask(_model, new VersionCheckTask()).Pkg);
     }
 
     [Fact]
