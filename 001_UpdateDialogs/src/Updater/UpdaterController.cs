@@ -1729,6 +1729,10 @@ namespace Updater
                     }
                     break;
 
+                case Steps.MachineType:
+                    Step = Steps.InputStep;
+                    break;
+
                 case Steps.InputStep:
                     doInput();
                     break;
