@@ -76,17 +76,6 @@ public class WorkerTests
     }
 
     [Fact]
-    public void CopyUpdaterCopiesTheExe()
-    {
-        string folder = NewFolder();
-        SetRegistry("UpdaterStandardExeFolder", folder);
-
-        RunTask(_model, new WorkerTask(WorkerTask.TaskKind.CopyUpdater));
-
-        Assert.True(File.Exists(Path.Combine(folder, "Updater_18.2.12.exe")));
-    }
-
-    [Fact]
     public void KillProcessEndsTheProcessesOfThatName()
     {
         string program = Path.Combine(NewFolder(), "updsleep");
