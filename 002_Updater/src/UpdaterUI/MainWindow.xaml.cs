@@ -128,7 +128,7 @@ namespace UpdaterUI
             {
                 Logger.log("Loaded", "EvdaRo: Pre-applying " + UpdaterModel.Version);
             	this.WindowState = System.Windows.WindowState.Normal;
-            	this.Title = "EvdaRo preinstall component. Version ";
+            	this.Title = "EvdaRo preinstall component. Version " + UpdaterModel.Version;
             	updaterController.FindVersions();
 			}
         }
