@@ -54,7 +54,7 @@ namespace UpdateDialogs
                     this._logger = new Logger(
                         // Not Log Startup
                         false,
-                        AppConfig.z.USE_DEMO_NETWORK ?
+                        AppConfig.AppSettings.USE_DEMO_NETWORK ?
                         ResourceStrings.lp(-1233659819) :
                         ResourceStrings.lp(-1233659844),
                         // 5 Days
@@ -101,11 +101,11 @@ namespace UpdateDialogs
             this._model = this._updaterController.Model;
             this._model.PropertyChanged += new PropertyChangedEventHandler(this.model_PropertyChanged);
 
-            // When AppConfig.z.USE_DEMO_NETWORK is set, a rollback to AppConfig.z.ROLLBACK_VERSION starts from the constructor
+            // When AppConfig.AppSettings.USE_DEMO_NETWORK is set, a rollback to AppConfig.AppSettings.ROLLBACK_VERSION starts from the constructor
             // and window_Loaded skips the version search, so the two paths never both run.
-            if (AppConfig.z.USE_DEMO_NETWORK)
+            if (AppConfig.AppSettings.USE_DEMO_NETWORK)
             {
-                this._updaterController.Rollback(AppConfig.z.ROLLBACK_VERSION);
+                this._updaterController.Rollback(AppConfig.AppSettings.ROLLBACK_VERSION);
             }
         }
 
@@ -116,7 +116,7 @@ namespace UpdateDialogs
             // start up by finding any new updates.
             // this is the super very happy normal path
             this._updaterController.IsApplicationStarted = true;
-            if (!AppConfig.z.USE_DEMO_NETWORK)
+            if (!AppConfig.AppSettings.USE_DEMO_NETWORK)
             {
                 Logger.LogParameters(LogLevels.Trace, ParameterizedLog.ParameterFactory.Two, ref _logLoaded, ResourceStrings.lp(-1233659775), new Func<object[]>(this.getVersionParameters));
                 this.WindowState = WindowState.Normal;

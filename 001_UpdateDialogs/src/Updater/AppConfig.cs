@@ -9,7 +9,7 @@ namespace Updater
     /// </summary>
     public static class AppConfig
     {
-        public static class z
+        public static class AppSettings
         {
             public static readonly bool USE_DEMO_NETWORK =
                 string.Equals(ConfigurationManager.AppSettings["USE_DEMO_NETWORK"], "true", StringComparison.OrdinalIgnoreCase);

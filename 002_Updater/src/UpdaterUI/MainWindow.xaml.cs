@@ -43,7 +43,7 @@ namespace UpdaterUI
             {
                 try
                 {
-                    Logger.OpenFile(AppConfig.z.USE_DEMO_NETWORK
+                    Logger.OpenFile(AppConfig.AppSettings.USE_DEMO_NETWORK
                         ? "untrusted0_PreInstall_startup.log"
                         : "untrusted0_PreInstall_startup.txt"
                         );
@@ -58,7 +58,7 @@ namespace UpdaterUI
             // If the first name could not be opened, a second file name is tried once.
             if (!Logger.IsReady)
             {
-                Logger.OpenFile(AppConfig.z.USE_DEMO_NETWORK
+                Logger.OpenFile(AppConfig.AppSettings.USE_DEMO_NETWORK
                     ? "untrusted0_PreInstall_startup2.log"
                     : "untrusted0_PreInstall_startup2.txt"
                     );
@@ -90,9 +90,9 @@ namespace UpdaterUI
 
             // In demo mode the controller rolls back here, and OnWindowLoaded does not look for
             // versions.
-            if (AppConfig.z.USE_DEMO_NETWORK)
+            if (AppConfig.AppSettings.USE_DEMO_NETWORK)
             {
-                updaterController.Rollback(AppConfig.z.ROLLBACK_VERSION);
+                updaterController.Rollback(AppConfig.AppSettings.ROLLBACK_VERSION);
             }
         }
         
@@ -124,7 +124,7 @@ namespace UpdaterUI
         private void OnWindowLoaded(object sender, RoutedEventArgs e)
         {
             updaterController.IsApplicationStarted = true;           
-            if (!AppConfig.z.USE_DEMO_NETWORK)
+            if (!AppConfig.AppSettings.USE_DEMO_NETWORK)
             {
                 Logger.log("Loaded", "EvdaRo: Pre-applying " + UpdaterModel.Version);
             	this.WindowState = System.Windows.WindowState.Normal;
