@@ -27,10 +27,6 @@ namespace Updater
 {
     public class UpdaterController : INotifyPropertyChanged
     {
-        #region Timing / Trace Instrumentation
-        private const string TimingTag = "[UPDATER-TIMING-20260610]";
-        #endregion
-
         private static LoggerMethod logMethod_Step;
         private static LoggerMethod logMethod_UpdaterController;
         private static LoggerMethod logMethod_ConstructCustomCommands;
@@ -1534,8 +1530,6 @@ namespace Updater
 
         public void FindVersions()
         {
-            var sw = Stopwatch.StartNew();
-            int waitLoopCount = 0;
             while ( _worker.IsBusy )
             {
                 if ( _worker.CancellationPending )
@@ -1543,7 +1537,6 @@ namespace Updater
                     Step = Steps.Cancel;
                     return;
                 }
-                waitLoopCount++;
                 Thread.Sleep( 250 );
             }
             VersionCheckTask findVersions = new VersionCheckTask();
@@ -1566,7 +1559,7 @@ namespace Updater
 
                 if (startVer != null)
                 {
-                    Logger.LogParameters(LogLevels.Verbose, LogFactory_ConstructCustomCommands, ref logMethod_ConstructCustomCommands, "[UpdaterController.ConstructCustomCommands] - Obtituary", () => new object[] { ((object)startVer).ToString(), ((object)endVer).ToString() });
+                    Logger.LogParameters(LogLevels.Verbose, LogFactory_ConstructCustomCommands, ref logMethod_ConstructCustomCommands, "[UpdaterController.ConstructCustomCommands] - Obtituary", () => new object[] { startVer.ToString(), endVer.ToString() });
                 }
                 else
                 {
@@ -2449,7 +2442,6 @@ namespace Updater
 
         private void HandleUpdates( WorkerTask w )
         {
-            var sw = Stopwatch.StartNew();
             _versionInfo = w as VersionCheckTask;
             CheckProStitcherType();
             if ( this._versionInfo != null )
@@ -2542,7 +2534,7 @@ namespace Updater
         internal void Rollback(PackageVersion endVer)
         {
             var startVer = this._model.Version;
-            Logger.LogParameters(LogLevels.Verbose, LogFactory_Rollback, ref logMethod_Rollback, "[UpdaterController.Rollback] - Obituary", () => new object[] { ((object)startVer).ToString(), ((object)endVer).ToString() });
+            Logger.LogParameters(LogLevels.Verbose, LogFactory_Rollback, ref logMethod_Rollback, "[UpdaterController.Rollback] - Obituary", () => new object[] { startVer.ToString(), endVer.ToString() });
 
             var versions = new PackageVersion[] { startVer, endVer };
             Array.Sort(versions);
