@@ -83,7 +83,7 @@ public abstract partial class UpdateStep
     }
 
     /// calls the input system WaitOne ManualResetEvent
-    public virtual bool RunTypeNameGated()
+    public virtual bool RunGated()
     {
         // Reset comes before Execute so that a signal left over from an earlier run cannot release
         // the wait below early.
@@ -102,7 +102,7 @@ public abstract partial class UpdateStep
     /// <returns></returns>
     public virtual bool DoStep()  
     {
-        // Same order as RunTypeNameGated: reset, execute, then block until _waiting is set.
+        // Same order as RunGated: reset, execute, then block until _waiting is set.
         // Reordering these would either drop a signal raised during Execute or let a stale one
         // through.
         _waiting.Reset();
@@ -112,13 +112,13 @@ public abstract partial class UpdateStep
     }
 
     /// <summary>
-    /// Run() calls RunTypeNameGated().
+    /// Run() calls RunGated().
     /// </summary>
     /// <returns></returns>
     public virtual bool Run()
     {
         // Run waits as well, until Execute has set _waiting when its work is done.
-        return RunTypeNameGated();
+        return RunGated();
     }
 
     public sealed partial class ShortcutStep : UpdateStep
