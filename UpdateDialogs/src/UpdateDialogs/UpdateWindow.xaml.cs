@@ -15,7 +15,7 @@ using Updater.Model;
 namespace UpdateDialogs
 {
     /// <summary>
-    /// Interaction logic for Package.xaml
+    /// Interaction logic for UpdateWindow.xaml
     /// </summary>
     public sealed partial class UpdateWindow : Window
     {
